@@ -10,7 +10,7 @@ public class ImageControler : MonoBehaviour,IDragHandler
     /// <summary>
     /// input image for trnasform control
     /// </summary>
-    public TwoImageWarpModule imageUnit;
+    public MakeTwoRawImageWarp imageUnit;
     public PanelControl panelControl;
     public RawImage background;
     public MidSet midset;
@@ -45,14 +45,14 @@ public class ImageControler : MonoBehaviour,IDragHandler
 
     public void ChangeClothesMid(int midpos)
     {
-        imageUnit.ChangeClothesMid(midpos);
+        imageUnit.ClothMiddle = midpos;
     }
 
     private void Update()
     {
         // The edge-edit flag is pushed every frame, so toggling it from the panel takes effect on
         // the next frame.
-        imageUnit.SetImageWarpMode(isEdgeEdit);
+        imageUnit.IsImageWarpActive = isEdgeEdit;
     }
     #endregion
 
@@ -180,7 +180,7 @@ public class ImageControler : MonoBehaviour,IDragHandler
     /// <param name="bottom"></param>
     public void InitImageModule(Texture2D original, int left, int right, int top, int bottom)
     {
-        imageUnit.InitImageModule(original, left, right, top, bottom);
+        imageUnit.Init(original, left, right, top, bottom);
     }
     #endregion
     #region Getter & Setter

@@ -34,6 +34,7 @@ public class MatchTemplate : MonoBehaviour {
     }
     //登録したテンプレートの画像.
     public Texture2D texture;
+    public Texture2D resultTexture;
 
     //テンプレートマッチング.
     public IEnumerator Find (Texture2D source, Texture2D target) {
@@ -108,6 +109,7 @@ public class MatchTemplate : MonoBehaviour {
         
         //描写情報をOutputする.
         Utils.matToTexture2D (img, texture);
+        resultTexture = texture;
         yield return null;
     }
 }

@@ -77,6 +77,13 @@ public class UIBodyPanel : MonoBehaviour
         text.text = i_name;
     }
 
+    void CreateTagButtons()
+    {
+        for (int i = _parentTagButton.transform.childCount - 1; i >= 0; i--) DestroyImmediate(_parentTagButton.transform.GetChild(i).gameObject);
+        for (int i = 0; i < DataManager.Instance().ListProductCategory.Count; i++)
+            CreateTagButton(i, DataManager.Instance().ListProductCategory[i]._name);
+    }
+
     /// <summary>
     /// Captures the ids and URL at creation time, so clicks use the list as it was when the button
     /// was built; ListProductBack must be at least as long as ListProduct.
@@ -421,10 +428,12 @@ public class UIBodyPanel : MonoBehaviour
             // 300 and 302 both rebuild category buttons.
             case 300:
                 categoryManager.MakeCategoryButton();
+                CreateTagButtons();
                 categoryLoad = true;
                 break;
             case 302:
                 categoryManager.MakeCategoryButton();
+                CreateTagButtons();
                 categoryLoad = true;
                 break;
             default:

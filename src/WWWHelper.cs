@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs DataManager's download coroutines in the scene.
+/// </summary>
+public class WWWHelper : MonoBehaviour
+{
+}
