@@ -91,9 +91,9 @@ public class MakeTwoRawImageWarp : MonoBehaviour
             for (int j = 0; j < originalCloth.height; j++)
             {
                 // The bounds are given with y measured from the top, while texture rows count from
-                // the bottom. Source row original.height-(j+top) is written to flipped destination
+                // the bottom. Source row original.height-1-(j+top) is written to flipped destination
                 // row height-j-1.
-                originalCloth.SetPixel(i, originalCloth.height - j - 1, original.GetPixel(i + left, original.height - (j + top)));
+                originalCloth.SetPixel(i, originalCloth.height - j - 1, original.GetPixel(i + left, original.height - 1 - (j + top)));
             }
         }
         originalCloth.Apply();
