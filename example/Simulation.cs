@@ -86,6 +86,7 @@ public class Simulation
 		for (int i = 0; i < 6; i++)
 		{
 			s.warp.RedPoints[i] = Screens.Add<Image>(s.warp.gameObject, "Point" + i).transform;
+			s.warp.RedPoints[i].localPosition = new Vector3(i % 2 == 0 ? -150 : 150, 200 - i / 2 * 200); // laid out in the scene
 			s.warp.RedPoints[i].gameObject.AddComponent<PointController>();
 		}
 		s.control.imageUnit = s.warp;

@@ -76,6 +76,7 @@ public class MakeTwoRawImageWarp : MonoBehaviour
     void Start()
     {
         rectTransform = GetComponent<RectTransform>();
+        PointSync();
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ class SimulationTouchEventHandler : MonoBehaviour
 	/// Sensitivity is a tenth of screen width: on a 1000 px screen a 100 px spread change adds 1.0
 	/// to the zoom.
 	/// </summary>
-	float damping = Screen.width / 10; // 제스처의 감도 조절
+	float damping; // 제스처의 감도 조절
 	public Text zoomScaleText;
 	public GameObject ImageCover;
 	public RectTransform _imageContent;
@@ -43,6 +43,7 @@ class SimulationTouchEventHandler : MonoBehaviour
 	void Start()
 	{
 		simulation = GetComponent<UISimulation>();
+		damping = Screen.width / 10;
 		sr = ImageManager.GetComponent<ScrollRect>();
 		srWidth = sr.GetComponent<RectTransform>().sizeDelta.x;
 		srHeight = sr.GetComponent<RectTransform>().sizeDelta.y;
@@ -70,6 +71,7 @@ class SimulationTouchEventHandler : MonoBehaviour
 			if (Input.GetMouseButtonUp(0) && setPinch)
 			{
 				setPinch = false;
+				imageClicked = false;
 			}
 		}
 		else	//두손가락 이상이면
@@ -134,6 +136,7 @@ class SimulationTouchEventHandler : MonoBehaviour
 	/// </summary>
 	void MultiTouch()
 	{
+		setPinch = true;
 		// 1번 터치, 2번 터치 받기
 		Touch firstTouch = Input.GetTouch(0);
 		Touch secondTouch = Input.GetTouch(1);

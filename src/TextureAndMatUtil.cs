@@ -55,6 +55,8 @@ static class TextureAndMatUtil {
         Utils.texture2DToMat (tex, srcMat);
         Imgproc.resize (srcMat, dstMat, new OpenCVForUnity.Size (width, height));
         Utils.matToTexture2D (dstMat, texResize);
+        srcMat.Dispose ();
+        dstMat.Dispose ();
 
         return texResize;
     }
@@ -68,6 +70,7 @@ static class TextureAndMatUtil {
         Texture2D sendImage = ResizeTexture (tempImage);
         //TextureをPNGEncodeしてbyte配列にする.
         byte[] image_byte = sendImage.EncodeToPNG ();
+        Object.Destroy (sendImage);
         return image_byte;
     }
 

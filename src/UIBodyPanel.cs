@@ -196,7 +196,12 @@ public class UIBodyPanel : MonoBehaviour
                 WWW www = new WWW(DataManager.BaseURL + product._thumb_url);
                 yield return www;
 
-                porductTransform = _parentList.transform.GetChild(ia);
+                // The button was destroyed (another tag) while waiting.
+                if (porductTransform == null)
+                {
+                    www.Dispose();
+                    yield break;
+                }
                 var localProdutImage = porductTransform.GetChild(0).GetComponent<Image>();
                 if (localProdutImage != null)
                 {

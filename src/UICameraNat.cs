@@ -116,13 +116,14 @@ public class UICameraNat : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Transpose only, with no flip, so pixel (r, c) moves to (c, r).
+	/// Transpose followed by a horizontal flip turns the photo a quarter clockwise.
 	/// </summary>
 	Texture2D Rotate90Degree(Texture2D texture)
 	{
 		Mat rgbaMat = new Mat(texture.height, texture.width, CvType.CV_8UC3);
 		Utils.texture2DToMat(texture, rgbaMat);
 		Core.transpose(rgbaMat, rgbaMat);
+		Core.flip(rgbaMat, rgbaMat, 1);
 		Texture2D srcTexture = new Texture2D(texture.height, texture.width);
 		Utils.matToTexture2D(rgbaMat, srcTexture);
 		return srcTexture;

@@ -75,7 +75,7 @@ public class CameraTests : TestBase
 	}
 
 	[Fact]
-	public void NatCamPhotoIsTransposedAndSavedOnlyOnYes()
+	public void NatCamPhotoIsTurnedClockwiseAndSavedOnlyOnYes()
 	{
 		// One red pixel at row 2, column 5 (rows from the top).
 		NatCam.PictureFile = Picture(30, 20, (x, y) => new Color(x == 5 && y == 17 ? 1 : 0, 0, 0));
@@ -91,7 +91,7 @@ public class CameraTests : TestBase
 			ui.OnClickNext();
 			var photo = (Texture2D)ui.preview.texture;
 			Assert.Equal((20, 30), (photo.width, photo.height));
-			Assert.Equal(1, photo.GetPixel(2, 24).r);
+			Assert.Equal(1, photo.GetPixel(17, 24).r);
 			Assert.Equal("사진을 저장하시겠습니까?", MessageBox.Instance.Message.text);
 			if (yes) MessageBox.Instance.OnClickYes(); else MessageBox.Instance.OnClickNo();
 			Host.Settle();

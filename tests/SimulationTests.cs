@@ -106,6 +106,14 @@ public class SimulationTests : TestBase
 			var products = d.ListProduct;
 			Click(tag); // the current tag again: ignored
 			Assert.Same(products, d.ListProduct);
+			// 롱스커트 tapped in the frame that makes 바지's grid, while its thumbnails load
+			var old = list.GetChild(0);
+			Receiver.OnMessage = code => { if (!old && list.childCount > 0 && d.ProductPictureIndex == 2) s.body.OnClickTag(4); };
+			new GameObject("Receiver").AddComponent<Receiver>();
+			Click(s.body._parentTagButton.transform.GetChild(2));
+			Receiver.OnMessage = null;
+			Assert.Equal("롱스커트", s.body.Category.Label.text);
+			Assert.Equal(2, list.GetComponentsInChildren<Image>().Count(i => i.sprite != null));
 		}
 	}
 
@@ -136,11 +144,22 @@ public class SimulationTests : TestBase
 			string url = d.SimulOnlyColthURL;
 			Input.mousePosition = new Vector3(800, 900);
 			Input.mouseButtonDown = true;
+			s.touch.OnPointerDown();
+			Host.RunFrame();
+			Pinch(500, 600, -30);
+			Input.mousePosition = new Vector3(300, 900);
+			Input.mouseButtonUp = true;
+			Host.Settle();
+			Assert.Equal(url, d.SimulOnlyColthURL); // the release of a pinch: no swipe
+			Input.mousePosition = new Vector3(800, 900);
+			Input.mouseButtonDown = true;
 			Host.RunFrame();
 			Input.mousePosition = new Vector3(300, 900);
 			Input.mouseButtonUp = true;
 			Host.Settle();
 			Assert.Equal(url, d.SimulOnlyColthURL); // no OnPointerDown: no swipe
+			s.Swipe(800, 300);
+			Assert.EndsWith("_101_f3.png", d.SimulOnlyColthURL);
 			var t = s.touch;
 			Pinch(400, 700, 50);
 			Assert.Equal("1.93x", t.zoomScaleText.text);
@@ -162,6 +181,7 @@ public class SimulationTests : TestBase
 		using (Server())
 		{
 			var s = Shirt();
+			Assert.Equal(new Vector3[4], new[] { s.warp.up.cornerOffsetTL, s.warp.up.cornerOffsetTR, s.warp.up.cornerOffsetBL, s.warp.up.cornerOffsetBR });
 			var t = s.warp.transform;
 			var p = t.localPosition + new Vector3(20, 10);
 			s.control.OnDrag(Simulation.Drag(40, 20)); // move is on from the start: half speed

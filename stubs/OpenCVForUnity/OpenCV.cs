@@ -24,6 +24,7 @@ namespace OpenCVForUnity
         public int type() { return t; }
         public Mat clone() { var m = new Mat(); m.Set(r, c, t, (double[])d.Clone()); return m; }
         public static Mat zeros(int rows, int cols, int type) { return new Mat(rows, cols, type); }
+        public void Dispose() { Set(0, 0, t, new double[0]); }
         internal double Sat(double v) { int dp = t & 7; return dp == 0 ? Math.Clamp(Math.Round(v), 0, 255) : dp == 5 ? (float)v : v; }
         public int put(int row, int col, params double[] data)
         {

@@ -143,6 +143,13 @@ namespace UnityEngine
             o.destroyed = true;
         }
 
+        internal static Component Create(Type t)
+        {
+            Screen.constructing = true;
+            try { return (Component)Activator.CreateInstance(t, true); }
+            finally { Screen.constructing = false; }
+        }
+
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator e)
         {
             var c = new Coroutine { owner = owner, e = e };
@@ -202,7 +209,7 @@ namespace UnityEngine
             foreach (var c in s.comps)
                 if (!(c is Transform))
                 {
-                    var n = (Component)Activator.CreateInstance(c.GetType(), true);
+                    var n = Create(c.GetType());
                     n.gameObject = g;
                     g.comps.Add(n);
                     m[c] = n;

@@ -27,7 +27,16 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1080, height = 1920;
+        static int w = 1080, h = 1920;
+        internal static bool constructing;
+        // As in Unity, the screen size may not be read from a component's constructor or field initializer.
+        public static int width { get { return Checked(w); } set { w = value; } }
+        public static int height { get { return Checked(h); } set { h = value; } }
+        static int Checked(int v)
+        {
+            if (constructing) throw new InvalidOperationException("Screen size is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.");
+            return v;
+        }
     }
 
     public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer, WindowsEditor }

@@ -49,7 +49,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type t)
         {
-            var c = (Component)Activator.CreateInstance(t, true);
+            var c = Host.Create(t);
             c.gameObject = this;
             comps.Add(c);
             Host.Sync(this);
